@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Static entry point for a review prompt; instances carry no state.
+/// </summary>
+public class NativeReviewRequest {
+ public NativeReviewRequest(){
+  }
+
+	public static void RequestReview()
+	{
+
+	}
+}
