@@ -100,6 +100,8 @@ public class GameManager : MonoBehaviour
             rateUsButton.SetActive(false);
         }
 
+        CreateBlock();
+
         StartCoroutine(DelayStart());
 
         hintCount = ObscuredPrefs.GetInt("HINT_COUNT", 10);
@@ -363,9 +365,7 @@ public class GameManager : MonoBehaviour
             // gives "x03001201". A value above 99 would shift every later slot.
             for (int i = 0; i < 4; i++)
             {
-                // lineDirValue is an array, so ToString() returns the type name rather than the
-                // digits; this test never sees the number's width and one branch is always taken.
-                if (modeValue[gameMode].blockControlPool[previousBlockNum_0[j]].lineDirValue.ToString().Length == 2)
+                if (modeValue[gameMode].blockControlPool[previousBlockNum_0[j]].lineDirValue[i].ToString().Length == 2)
                 {
                     data += modeValue[gameMode].blockControlPool[previousBlockNum_0[j]].lineDirValue[i];
                 }
@@ -412,7 +412,7 @@ public class GameManager : MonoBehaviour
 
                 for (int i = 0; i < 4; i++)
                 {
-                    if (modeValue[gameMode].blockControlPool[j].lineDirValue.ToString().Length == 2)
+                    if (modeValue[gameMode].blockControlPool[j].lineDirValue[i].ToString().Length == 2)
                     {
                         data += modeValue[gameMode].blockControlPool[j].lineDirValue[i];
                     }

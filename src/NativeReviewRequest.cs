@@ -9,6 +9,6 @@ public class NativeReviewRequest {
 
 	public static void RequestReview()
 	{
-
+		UnityEngine.iOS.Device.RequestStoreReview();
 	}
 }
