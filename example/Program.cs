@@ -244,7 +244,7 @@ public class Player
             UIManager.ModeValue box = ui._modeValue[gm.gameMode];
             var pages = Enumerable.Range(0, 5).Where(p => box.levelBoxObject[p].activeSelf).Select(p => (p + 1).ToString());
             Console.WriteLine("level box: page " + (box.levelBoxScrollView.CurrentSelectedIndex + 1) + " (pages " + string.Join(" ", pages)
-                + " shown), glow on " + gm.backGlowRect.parent.name + ", cleared " + box.levelButtonImage.Count(image => image.color.a == 1)
+                + " shown), glow on " + (gm.backGlowRect.parent == null ? "none" : gm.backGlowRect.parent.name) + ", cleared " + box.levelButtonImage.Count(image => image.color.a == 1)
                 + ", stars " + box.starImageObject.Count(star => star.activeSelf));
         }
         Console.WriteLine("options: sound " + (ui.soundOnObject[0].activeSelf ? "on" : "off") + ", vibration " + (ui.viveOnObject[0].activeSelf ? "on" : "off"));
