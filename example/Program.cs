@@ -65,8 +65,14 @@ public class Player
             case "quit":
                 return false;
             case "wait":
-                Engine.Wait(double.Parse(rest, CultureInfo.InvariantCulture));
-                return !Engine.quit;
+                double seconds;
+                if (double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    Engine.Wait(seconds);
+                    return !Engine.quit;
+                }
+                Console.WriteLine("wait takes seconds, as in: wait 1");
+                break;
             case "show":
                 Show();
                 break;
@@ -88,7 +94,7 @@ public class Player
                 }
                 break;
             case "swipe":
-                Swipe(int.Parse(rest));
+                Swipe(rest);
                 break;
             case "back":
                 Engine.keysDown.Add(KeyCode.Escape);
@@ -150,8 +156,7 @@ public class Player
 
     void Touch(string kind, string[] words)
     {
-        int mode = Board();
-        int side = mode + 5;
+        int side = scene == null ? 0 : Board() + 5;
         int column, row;
         if (scene == null || words.Length < 3 || !int.TryParse(words[1], out column) || !int.TryParse(words[2], out row)
             || column < 1 || column > side || row < 1 || row > side)
@@ -159,7 +164,7 @@ public class Player
             Console.WriteLine("no cell " + string.Join(" ", words.Skip(1)) + " on screen");
             return;
         }
-        RectTransform zone = scene.gameManager.modeValue[mode].blockControlPool[(row - 1) * side + column - 1].touchZoneRect;
+        RectTransform zone = scene.gameManager.modeValue[side - 5].blockControlPool[(row - 1) * side + column - 1].touchZoneRect;
         if (zone.localScale == Vector3.zero)
         {
             Console.WriteLine("cell " + column + " " + row + " takes no touch");
@@ -179,17 +184,16 @@ public class Player
         }
     }
 
-    void Swipe(int page)
+    void Swipe(string text)
     {
-        UIManager ui = scene.uiManager;
-        int mode = scene.gameManager.gameMode;
-        if (!ui.levelButtonBoxGauiObject[mode].activeInHierarchy || page < 1 || page > 5)
+        int page;
+        if (scene == null || !scene.uiManager.levelButtonBoxGauiObject[scene.gameManager.gameMode].activeInHierarchy || !int.TryParse(text, out page) || page < 1 || page > 5)
         {
-            Console.WriteLine("no page " + page + " on screen");
+            Console.WriteLine("no page " + text + " on screen");
         }
         else if (!Masked())
         {
-            ui._modeValue[mode].levelBoxScrollView.ScrollTo(page - 1);
+            scene.uiManager._modeValue[scene.gameManager.gameMode].levelBoxScrollView.ScrollTo(page - 1);
             scene.gameManager.ScrollSoundPlay();
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the in-app purchase service (UnityEngine.Purchasing): a product is unpaid unless a
-// test marks it paid. A purchase asked for an unpaid product fails.
+// test marks it paid. A purchase asked for an unpaid product fails and changes nothing.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -11,7 +11,6 @@ namespace UnityEngine.Purchasing
 
         public string productId;
         public UnityEvent onPurchaseComplete = new UnityEvent();
-        public UnityEvent onPurchaseFailed = new UnityEvent();
 
         /// <summary>
         /// For tests only: the store takes the next payment for this product.
@@ -31,7 +30,6 @@ namespace UnityEngine.Purchasing
             else
             {
                 Engine.Report("store: " + productId + " unpaid");
-                onPurchaseFailed.Invoke();
             }
         }
     }

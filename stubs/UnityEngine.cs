@@ -510,11 +510,8 @@ namespace UnityEngine
 
         public class LocalUser
         {
-            public bool authenticated;
-
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
                 Engine.Report("play games: signed in");
                 callback(true);
             }
@@ -528,7 +525,7 @@ namespace UnityEngine
     public static class Engine
     {
         public static List<GameObject> objects = new List<GameObject>();
-        public static double time;
+        static double time;
         static double fixedTime;
         static int frame;
         public static bool loading;
@@ -558,7 +555,6 @@ namespace UnityEngine
             keysDown.Clear();
             guiDrawn.Clear();
             guiPress = null;
-            Social.localUser.authenticated = false;
         }
 
         public static void Report(string line)
