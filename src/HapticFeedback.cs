@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the haptic feedback setup; the game vibrates through MMVibrationManager directly.
+/// The component that GameManager's _hapticFeedback field holds; the game calls nothing on it and vibrates through MMVibrationManager.
 /// </summary>
 public class HapticFeedback : MonoBehaviour
 {

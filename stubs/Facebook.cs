@@ -9,7 +9,6 @@ namespace Facebook.Unity
     public interface IResult
     {
         string Error { get; }
-        bool Cancelled { get; }
         string RawResult { get; }
     }
 
@@ -88,7 +87,6 @@ namespace Facebook.Unity
         class Result : IResult
         {
             public string Error { get; set; }
-            public bool Cancelled { get; set; }
             public string RawResult { get; set; }
         }
     }

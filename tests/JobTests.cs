@@ -59,7 +59,7 @@ public class JobTests : Play
     {
         Launch();
         int side = 5;
-        var (block, dir) = Enumerable.Range(0, Pool.Count).SelectMany(i => Enumerable.Range(0, 4).Select(d => (i, d))).First(x => Past(x.i, x.d) >= 0);
+        var (block, dir) = PastLine();
         int[] answer = Pool[block].answerCount;
         string drawn = Solve(block);
         Assert.Contains("sound: LineComplete", drawn);
@@ -85,6 +85,14 @@ public class JobTests : Play
     int Step(int block, int dir, int cells)
     {
         return block + rowStep[dir] * cells * 5 + columnStep[dir] * cells;
+    }
+
+    /// <summary>
+    /// A numbered block and a direction with a free cell one past its answer's line.
+    /// </summary>
+    (int, int) PastLine()
+    {
+        return Enumerable.Range(0, Pool.Count).SelectMany(i => Enumerable.Range(0, 4).Select(d => (i, d))).First(x => Past(x.i, x.d) >= 0);
     }
 
     /// <summary>
@@ -199,6 +207,21 @@ public class JobTests : Play
         Assert.Contains("windows: start menu  openWindow 0", Do("back", "wait 1", "show"));
         Do("back", "wait 1", "tap quit");
         Assert.True(UnityEngine.Engine.quit);
+
+        Launch(("LEVEL_START", 18), ("HINT_COUNT", 0));
+        Assert.Contains("windows: start menu, grid mask  openWindow 0", Do("tap options", "wait 1", "back", "wait 1", "show"));
+        Open(5, 1);
+        Assert.Contains("windows: game  openWindow 1", Do("tap hint", "wait 1", "back", "wait 1", "show"));
+        int block = FirstBlock();
+        string cell = "press " + (block % 5 + 1) + " " + (block / 5 + 1);
+        Solve(block);
+        Solve(Pool.FindIndex(block + 1, b => b.block == 1));
+        Do("wait 0.3", cell, "release", cell, "release");
+        Assert.Contains("windows: clear  openWindow 5", Solve() + Do("wait 1.5", "show"));
+        Assert.Contains("windows: level box 5x5  openWindow 4", Do("back", "wait 1", "show"));
+        Assert.Contains("windows: game  openWindow 1", Do("tap level 1", "wait 1.5", "back", "wait 1", "show"));
+        Assert.Contains("windows: perfect  openWindow 5", Solve() + Do("wait 1.5", "show"));
+        Assert.Contains("windows: level box 5x5  openWindow 4", Do("back", "wait 1", "show"));
     }
 
     [Fact]
@@ -207,6 +230,15 @@ public class JobTests : Play
         Launch(("LEVEL_START", 0));
         Assert.Contains("options: sound off, vibration off", Do("tap options", "wait 1", "tap sound", "tap vibration", "show"));
         Assert.Equal(0, ObscuredPrefs.GetInt("SOUND_ON", 1));
+
+        Do("tap back", "wait 1");
+        Open(5, 1);
+        var (block, dir) = PastLine();
+        Solve(block);
+        int past = Past(block, dir);
+        string shaken = Do("wait 0.3", "press " + (block % 5 + 1) + " " + (block / 5 + 1), "enter " + (past % 5 + 1) + " " + (past / 5 + 1), "release");
+        Assert.Contains("animation: line box", shaken);
+        Assert.DoesNotContain("haptic:", shaken);
 
         Assert.Contains("options: sound off, vibration off", Launch());
         Assert.DoesNotContain("sound:", Open(5, 3));
@@ -225,6 +257,9 @@ public class JobTests : Play
         Assert.Contains("windows: game  openWindow 1", Do("tap back", "wait 1", "show"));
         NativeReviewRequest.RequestReview();
         Assert.Contains("review: store review requested", Do());
+
+        Assert.DoesNotContain("rate", Do("tap pause", "wait 1", "tap levels", "wait 1", "tap level 1", "wait 1.5", "show"));
+        Assert.Equal(21, ObscuredPrefs.GetInt("LEVEL_START", 0));
     }
 
     [Fact]
@@ -266,11 +301,13 @@ public class JobTests : Play
     public void TheFacebookMenusCallTheSdk()
     {
         player = Player.Facebook();
-        Assert.Contains("AccessTokenMenu: Success - Check log for details", Do("tap Refresh Access Token", "show"));
+        string refreshed = Do("tap Refresh Access Token", "show");
+        Assert.Contains("AccessTokenMenu: Call succeeded", refreshed);
+        Assert.Contains("log: {\"call\":\"refresh access token\"}", refreshed);
         string logged = Do("tap Log FB App Event", "show");
         Assert.Contains("facebook: event fb_mobile_achievement_unlocked fb_description=Clicked 'Log AppEvent' button", logged);
         Assert.Contains("AppEvents: Logged FB.AppEvent", logged);
-        Assert.Contains("AppLinks: Success", Do("tap Get App Link", "show"));
+        Assert.Contains("AppLinks: Call succeeded", Do("tap Get App Link", "show"));
         Assert.Contains("no button \"Fetch Deferred App Link\" on screen", Do("tap Fetch Deferred App Link"));
 
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");

@@ -108,12 +108,4 @@ public class RuleTests : Play
         Assert.Equal(new[] { 0, 10, 0, 0 }, Pool[17].lineDirValue);
         Assert.Equal(new int[4], Pool[other].lineDirValue);
     }
-
-    [Fact]
-    public void TheRateWindowOpensOnlyOnThe20thStart()
-    {
-        Launch(("LEVEL_START", 20));
-        Assert.DoesNotContain("rate", Open(5, 1) + Do("show"));
-        Assert.Equal(21, ObscuredPrefs.GetInt("LEVEL_START", 0));
-    }
 }

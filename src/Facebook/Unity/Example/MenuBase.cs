@@ -17,26 +17,9 @@ namespace Facebook.Unity.Example
 
         protected void HandleResult(IResult result)
         {
-            if (result == null)
-            {
-                this.Status = "Null Response";
-                LogView.AddLog(this.Status);
-            }
-            else if (!string.IsNullOrEmpty(result.Error))
-            {
-                this.Status = "Error - Check log for details";
-                LogView.AddLog("Error Response:\n" + result.Error);
-            }
-            else if (result.Cancelled)
-            {
-                this.Status = "Cancelled - Check log for details";
-                LogView.AddLog("Cancelled Response:\n" + result.RawResult);
-            }
-            else
-            {
-                this.Status = "Success - Check log for details";
-                LogView.AddLog("Success Response:\n" + result.RawResult);
-            }
+            bool failed = !string.IsNullOrEmpty(result.Error);
+            this.Status = failed ? "Call failed" : "Call succeeded";
+            LogView.AddLog(failed ? result.Error : result.RawResult);
         }
 
         protected void OnGUI()
