@@ -166,12 +166,7 @@ public class JobTests : Play
         Assert.Equal(least, ObscuredPrefs.GetInt("BEST_MOVE_0_0", 99999));
         Assert.Contains("level 2  5x5", Do("tap next", "wait 1.5", "show"));
 
-        int block = FirstBlock();
-        string cell = "press " + (block % 5 + 1) + " " + (block / 5 + 1);
-        Solve(block);
-        Solve(Pool.FindIndex(block + 1, b => b.block == 1));
-        Do("wait 0.3", cell, "release", cell, "release");
-        Assert.Contains("windows: clear  openWindow 5", Solve() + Do("wait 1.5", "show"));
+        Assert.Contains("windows: clear  openWindow 5", ClearInMoreMoves());
         Assert.Contains("hints 11", Do("show"));
 
         Launch(("CLEAR_LEVEL_0", 148));
@@ -179,6 +174,20 @@ public class JobTests : Play
         string last = Solve() + Do("wait 1.5", "buttons");
         Assert.Contains("play games: achievement achievement_0 100", last);
         Assert.DoesNotContain("next", last);
+    }
+
+    /// <summary>
+    /// Clears the level in more moves than the least: draws two blocks, double-taps the first
+    /// clear, then draws every block.
+    /// </summary>
+    string ClearInMoreMoves()
+    {
+        int block = FirstBlock();
+        string cell = "press " + (block % 5 + 1) + " " + (block / 5 + 1);
+        Solve(block);
+        Solve(Pool.FindIndex(block + 1, b => b.block == 1));
+        Do("wait 0.3", cell, "release", cell, "release");
+        return Solve() + Do("wait 1.5", "show");
     }
 
     [Fact]
@@ -212,12 +221,7 @@ public class JobTests : Play
         Assert.Contains("windows: start menu, grid mask  openWindow 0", Do("tap options", "wait 1", "back", "wait 1", "show"));
         Open(5, 1);
         Assert.Contains("windows: game  openWindow 1", Do("tap hint", "wait 1", "back", "wait 1", "show"));
-        int block = FirstBlock();
-        string cell = "press " + (block % 5 + 1) + " " + (block / 5 + 1);
-        Solve(block);
-        Solve(Pool.FindIndex(block + 1, b => b.block == 1));
-        Do("wait 0.3", cell, "release", cell, "release");
-        Assert.Contains("windows: clear  openWindow 5", Solve() + Do("wait 1.5", "show"));
+        Assert.Contains("windows: clear  openWindow 5", ClearInMoreMoves());
         Assert.Contains("windows: level box 5x5  openWindow 4", Do("back", "wait 1", "show"));
         Assert.Contains("windows: game  openWindow 1", Do("tap level 1", "wait 1.5", "back", "wait 1", "show"));
         Assert.Contains("windows: perfect  openWindow 5", Solve() + Do("wait 1.5", "show"));
