@@ -123,10 +123,10 @@ public class UIManager : MonoBehaviour
             defaultCamerSize = (height / width) * 90 / 32f;
             _gameManager._camera.orthographicSize = defaultCamerSize;
 
-            // Padding shrinks as the screen gets taller. For 1080x2340: 34.67 - 17.18 = 17.49,
-            // truncated to 17, so padding is 10 - 17 = -7.
-            textBoxLayOutGroup.padding.left = 10 - (int)(height * 16 / width - 17.1778f);
-            textBoxLayOutGroup.padding.right = 10 - (int)(height * 16 / width - 17.1778f);
+            // Padding shrinks as the screen gets taller, from 10 at 16:9 (16 * 16 / 9 = 28.44). For
+            // 1080x2340: 34.67 - 28.44 = 6.22, truncated to 6, so padding is 10 - 6 = 4.
+            textBoxLayOutGroup.padding.left = 10 - (int)(height * 16 / width - 28.4444f);
+            textBoxLayOutGroup.padding.right = 10 - (int)(height * 16 / width - 28.4444f);
         }
         else
         {
