@@ -312,7 +312,7 @@ public class BlockControl : MonoBehaviour {
             blockAnimator.SetBool("Select", false);
             for (int i = 0; i < dirBlockControl.Length; i++) {
                 for (int j = 0; j < dirBlockControl[i].arrayBlockControl.Length; j++) {
-                    if (dirBlockControl[i].arrayBlockControl[j] != null && dirBlockControl[i].arrayBlockControl[j] != null) {
+                    if (dirBlockControl[i].arrayBlockControl[j] != null) {
                         if (dirBlockControl[i].arrayBlockControl[j].block == 1) {
                             dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = blockTouchZoonScale;
                         }
