@@ -74,9 +74,9 @@ public class BlockControl : MonoBehaviour {
     /// </summary>
     public DirBlockControl[] dirBlockControl = new DirBlockControl[4];
 
-    Vector3 horTouchZoonScale = new Vector3(1.1f, 1.6f, 1);
-    Vector3 verTouchZoonScale = new Vector3(1.6f, 1.1f, 1);
-    Vector3 blockTouchZoonScale = new Vector3(1.2f, 1.2f, 1);
+    Vector3 horTouchZoneScale = new Vector3(1.1f, 1.6f, 1);
+    Vector3 verTouchZoneScale = new Vector3(1.6f, 1.1f, 1);
+    Vector3 blockTouchZoneScale = new Vector3(1.2f, 1.2f, 1);
 
     bool blockClick;
     WaitForSeconds clickCheckDelay = new WaitForSeconds(0.2f);
@@ -192,7 +192,7 @@ public class BlockControl : MonoBehaviour {
                 lineImage[i].color = blockColor - alphaControl;
             }
             _spriteRenderer.color = _gameManager.blockBackColor;
-            touchZoneRect.localScale = blockTouchZoonScale;
+            touchZoneRect.localScale = blockTouchZoneScale;
         }
         else {
             lineBox.SetActive(false);
@@ -217,7 +217,7 @@ public class BlockControl : MonoBehaviour {
             for (int j = 0; j < dirBlockControl[i].arrayBlockControl.Length; j++) {
                 if (dirBlockControl[i].arrayBlockControl[j] != null) {
                     if (dirBlockControl[i].arrayBlockControl[j].block == 1) {
-                        dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = blockTouchZoonScale;
+                        dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = blockTouchZoneScale;
                     }
                     else if (dirBlockControl[i].arrayBlockControl[j].block == 0 && dirBlockControl[i].arrayBlockControl[j].lineOn && dirBlockControl[i].arrayBlockControl[j].parentBlockControl != parentBlockControl) {
                         dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = Vector2.one;
@@ -271,14 +271,14 @@ public class BlockControl : MonoBehaviour {
                 if (i % 2 == 0) {
                     for (int j = 0; j < dirBlockControl[i].arrayBlockControl.Length; j++) {
                         if (dirBlockControl[i].arrayBlockControl[j] != null) {
-                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = horTouchZoonScale;
+                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = horTouchZoneScale;
                         }
                     }
                 }
                 else {
                     for (int j = 0; j < dirBlockControl[i].arrayBlockControl.Length; j++) {
                         if (dirBlockControl[i].arrayBlockControl[j] != null) {
-                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = verTouchZoonScale;
+                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = verTouchZoneScale;
                         }
                     }
                 }
@@ -314,7 +314,7 @@ public class BlockControl : MonoBehaviour {
                 for (int j = 0; j < dirBlockControl[i].arrayBlockControl.Length; j++) {
                     if (dirBlockControl[i].arrayBlockControl[j] != null) {
                         if (dirBlockControl[i].arrayBlockControl[j].block == 1) {
-                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = blockTouchZoonScale;
+                            dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = blockTouchZoneScale;
                         }
                         else if (dirBlockControl[i].arrayBlockControl[j].block == 0 && dirBlockControl[i].arrayBlockControl[j].lineOn) {
                             dirBlockControl[i].arrayBlockControl[j].touchZoneRect.localScale = Vector2.one;
