@@ -77,7 +77,7 @@ public class UIManager : MonoBehaviour
 
     //back button delay control
     public int openWindow = -1;
-    private WaitForSeconds openWindowSetDealy = new WaitForSeconds(1.0f);
+    private WaitForSeconds openWindowSetDelay = new WaitForSeconds(1.0f);
     private int delayOpenWindow;
 
 
@@ -86,7 +86,7 @@ public class UIManager : MonoBehaviour
     //title count
     public Image levelGauge;
     public float levelGaugeTarget;
-    private WaitForSeconds secondUpdateDealy = new WaitForSeconds(1.0f);
+    private WaitForSeconds secondUpdateDelay = new WaitForSeconds(1.0f);
     public Animator[] titleLineAnimator;
 
 
@@ -101,7 +101,7 @@ public class UIManager : MonoBehaviour
     public GameObject[] viveOffObject;
 
 
-    //versioon
+    //version
     private string iosVersion;
 
 
@@ -428,7 +428,7 @@ public class UIManager : MonoBehaviour
         TouchMaskOn();
         // Back presses are ignored until the delay ends.
         openWindow = -1;
-        yield return openWindowSetDealy;
+        yield return openWindowSetDelay;
         openWindow = delayOpenWindow;
     }
 
@@ -486,7 +486,7 @@ public class UIManager : MonoBehaviour
                 }
             }
 
-            yield return secondUpdateDealy;
+            yield return secondUpdateDelay;
         }
     }
 
