@@ -373,11 +373,11 @@ public class BlockControl : MonoBehaviour {
             linePushAbleCheck(dir, value);
             if (linePushAble) {
                 lineDirValueTest[dir] = value;
-                int temp = 0;
+                int lineTotal = 0;
                 for (int i = 0; i < lineDirValue.Length; i++) {
-                    temp += lineDirValueTest[i];
+                    lineTotal += lineDirValueTest[i];
                 }
-                if (temp > firstBlockLineCount) {
+                if (lineTotal > firstBlockLineCount) {
                     lineDirValueTest[dir] = lineDirValue[dir];
                 }
                 else {
@@ -385,11 +385,11 @@ public class BlockControl : MonoBehaviour {
                     pushTargetDirValue[dir] = value * 100;
                     _gameManager.lastDir = dir;
                     lineDirValue[dir] = value;
-                    temp = 0;
+                    lineTotal = 0;
                     for (int i = 0; i < lineDirValue.Length; i++) {
-                        temp += lineDirValue[i];
+                        lineTotal += lineDirValue[i];
                     }
-                    blockLineCount = firstBlockLineCount - temp;
+                    blockLineCount = firstBlockLineCount - lineTotal;
                     BlockLineCountSet();
                     // A move is counted only when dragging switches to a different block.
                     if (_gameManager.lastMoveInBlockControl != _blockControl) {
@@ -412,7 +412,7 @@ public class BlockControl : MonoBehaviour {
 
                     // Runs before _gameManager.clear is read below.
                     _gameManager.ClearCheck();
-                    if (temp == firstBlockLineCount) {
+                    if (lineTotal == firstBlockLineCount) {
                         // Glow, sound and recolouring fire only on the transition into the
                         // completed state.
                         if (!clearBlock) {
@@ -462,7 +462,7 @@ public class BlockControl : MonoBehaviour {
                         clearBlock = false;
                         answerBlock = false;
                         if (!_gameManager.refreshing) {
-                            _gameManager.LineOnSoundPlay(temp);
+                            _gameManager.LineOnSoundPlay(lineTotal);
                         }
                         BlockColorOn(_gameManager.blockBackColor);
                         blockLineCountLabel.color = Color.white;
