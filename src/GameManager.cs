@@ -882,19 +882,19 @@ public class GameManager : MonoBehaviour
             ObscuredPrefs.SetInt("HINT_COUNT", hintCount);
             hintCountLabel.text = hintCount.ToString();
 
-            int a = 0;
+            int answerBlockCount = 0;
 
             for (int j = 0; j < previousBlockNum_0.Count; j++)
             {
                 if (modeValue[gameMode].blockControlPool[previousBlockNum_0[j]].answerBlock == true)
                 {
-                    a++;
+                    answerBlockCount++;
                 }
             }
 
             MoveCountUp();
 
-            if (a != previousBlockNum_0.Count)
+            if (answerBlockCount != previousBlockNum_0.Count)
             {
                 // previousBlockNum_0 holds the numbered blocks recorded by the last SavePrevious,
                 // so hints choose only from those.
