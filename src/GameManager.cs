@@ -163,13 +163,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -2; i < 3; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[0].blockBox);
-                x.transform.position = new Vector2(i, j);
-                x.SetActive(true);
-                modeValue[0].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[0].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[0].blockBox);
+                blockObject.transform.position = new Vector2(i, j);
+                blockObject.SetActive(true);
+                modeValue[0].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[0].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[0].blockControlPool.Count; i++)
@@ -186,13 +186,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -3; i < 3; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[1].blockBox);
-                x.transform.position = new Vector2(i + 0.5f, j - 0.5f);
-                x.SetActive(true);
-                modeValue[1].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[1].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[1].blockBox);
+                blockObject.transform.position = new Vector2(i + 0.5f, j - 0.5f);
+                blockObject.SetActive(true);
+                modeValue[1].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[1].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[1].blockControlPool.Count; i++)
@@ -205,13 +205,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -3; i < 4; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[2].blockBox);
-                x.transform.position = new Vector2(i, j);
-                x.SetActive(true);
-                modeValue[2].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[2].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[2].blockBox);
+                blockObject.transform.position = new Vector2(i, j);
+                blockObject.SetActive(true);
+                modeValue[2].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[2].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[2].blockControlPool.Count; i++)
@@ -223,13 +223,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -4; i < 4; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[3].blockBox);
-                x.transform.position = new Vector2(i + 0.5f, j - 0.5f);
-                x.SetActive(true);
-                modeValue[3].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[3].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[3].blockBox);
+                blockObject.transform.position = new Vector2(i + 0.5f, j - 0.5f);
+                blockObject.SetActive(true);
+                modeValue[3].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[3].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[3].blockControlPool.Count; i++)
@@ -241,13 +241,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -4; i < 5; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[4].blockBox);
-                x.transform.position = new Vector2(i, j);
-                x.SetActive(true);
-                modeValue[4].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[4].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[4].blockBox);
+                blockObject.transform.position = new Vector2(i, j);
+                blockObject.SetActive(true);
+                modeValue[4].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[4].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[4].blockControlPool.Count; i++)
@@ -259,13 +259,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -5; i < 5; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[5].blockBox);
-                x.transform.position = new Vector2(i + 0.5f, j - 0.5f);
-                x.SetActive(true);
-                modeValue[5].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[5].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[5].blockBox);
+                blockObject.transform.position = new Vector2(i + 0.5f, j - 0.5f);
+                blockObject.SetActive(true);
+                modeValue[5].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[5].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[5].blockControlPool.Count; i++)
@@ -277,13 +277,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -5; i < 6; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[6].blockBox);
-                x.transform.position = new Vector2(i, j);
-                x.SetActive(true);
-                modeValue[6].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[6].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[6].blockBox);
+                blockObject.transform.position = new Vector2(i, j);
+                blockObject.SetActive(true);
+                modeValue[6].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[6].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[6].blockControlPool.Count; i++)
@@ -295,13 +295,13 @@ public class GameManager : MonoBehaviour
         {
             for (int i = -6; i < 6; i++)
             {
-                GameObject x = Instantiate(blockPrefab);
-                x.transform.SetParent(modeValue[7].blockBox);
-                x.transform.position = new Vector2(i + 0.5f, j - 0.5f);
-                x.SetActive(true);
-                modeValue[7].blockControlPool.Add(x.GetComponent<BlockControl>());
-                modeValue[7].blockTransformlPool.Add(x.transform);
-                x.GetComponent<BlockControl>()._gameManager = _gameManager;
+                GameObject blockObject = Instantiate(blockPrefab);
+                blockObject.transform.SetParent(modeValue[7].blockBox);
+                blockObject.transform.position = new Vector2(i + 0.5f, j - 0.5f);
+                blockObject.SetActive(true);
+                modeValue[7].blockControlPool.Add(blockObject.GetComponent<BlockControl>());
+                modeValue[7].blockTransformlPool.Add(blockObject.transform);
+                blockObject.GetComponent<BlockControl>()._gameManager = _gameManager;
             }
         }
         for (int i = 0; i < modeValue[7].blockControlPool.Count; i++)
